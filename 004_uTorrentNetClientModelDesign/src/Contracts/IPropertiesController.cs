@@ -1,0 +1,17 @@
+using Microsoft.Practices.Composite.Presentation.Commands;
+using Cleverscape.UTorrentClient.WebClient.JsonData;
+using uTorrentNetClient.ModelDesign.Helper;
+
+namespace uTorrentNetClient.ModelDesign.Contracts
+{
+	public interface IPropertiesController
+	{
+		#region Properties
+		/// <summary>
+		/// Show takes the torrent to display; close takes an untyped argument.
+		/// </summary>
+		DelegateCommand<TorrentDecorator> ShowPropertiesCommand { get; }
+		DelegateCommand<object> ClosePropertiesCommand { get; }
+		#endregion
+	}
+}

@@ -1,0 +1,9 @@
+using Microsoft.Practices.Composite.Presentation.Events;
+
+namespace uTorrentNetClient.ModelDesign.Events
+{
+    public class ShowBalloonTipEvent : CompositePresentationEvent<string>
+    {
+        
+    }
+}
