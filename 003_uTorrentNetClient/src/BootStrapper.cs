@@ -1,7 +1,8 @@
     using System.Windows;
     using Microsoft.Practices.Composite.Modularity;
     using Microsoft.Practices.Composite.UnityExtensions;
-    using Microsoft.Practices.Unity;
+    using Unity;
+    using Unity.Lifetime;
     using uTorrentNetClient.ModelDesign.Contracts;
     using uTorrentNetClient.ModelDesign.EditSettings;
     using uTorrentNetClient.ModelDesign.EditSettings.Controller;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Microsoft.Practices.Composite.Presentation.Commands;
-using Cleverscape.UTorrentClient.WebClient.JsonData;
 using uTorrentNetClient.ModelDesign.Helper;
 
 namespace uTorrentNetClient.ModelDesign.Contracts

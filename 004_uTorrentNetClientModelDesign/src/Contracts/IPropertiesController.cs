@@ -1,5 +1,4 @@
 using Microsoft.Practices.Composite.Presentation.Commands;
-using Cleverscape.UTorrentClient.WebClient.JsonData;
 using uTorrentNetClient.ModelDesign.Helper;
 
 namespace uTorrentNetClient.ModelDesign.Contracts

@@ -1,6 +1,5 @@
 using Microsoft.Practices.Composite.Presentation.Commands;
 using uTorrentNetClient.ModelDesign.Helper;
-using Cleverscape.UTorrentClient.WebClient.JsonData;
 
 namespace uTorrentNetClient.ModelDesign.Contracts
 {

@@ -1,7 +1,7 @@
 using uTorrentNetClient.ModelDesign.Contracts;
 using Microsoft.Practices.Composite.Modularity;
 using Microsoft.Practices.Composite.Regions;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace uTorrentNetClient.ModelDesign.Main
 {

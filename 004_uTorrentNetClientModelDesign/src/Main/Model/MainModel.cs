@@ -11,7 +11,7 @@ using System.Windows;
 using System.Collections.ObjectModel;
 using uTorrentNetClient.ModelDesign.Helper;
 using uTorrentNetClient.ModelDesign.Events;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Win32;
 using System.IO;
 using System.Threading;

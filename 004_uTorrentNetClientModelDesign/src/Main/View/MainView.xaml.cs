@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using uTorrentNetClient.ModelDesign.Contracts;
 using Cleverscape.UTorrentClient.WebClient;
-using Cleverscape.UTorrentClient.Model;
 using uTorrentNetClient.ModelDesign.Helper;
 using System.Timers;
 using System.Windows.Media.Animation;

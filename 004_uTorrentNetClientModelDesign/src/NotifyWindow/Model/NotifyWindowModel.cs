@@ -8,7 +8,7 @@ using Microsoft.Practices.Composite.Presentation.Commands;
 using Microsoft.Practices.Composite.Events;
 using uTorrentNetClient.ModelDesign.EditSettings.View;
 using uTorrentNetClient.ModelDesign.EditSettings.Model;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace uTorrentNetClient.ModelDesign.NotifyWindow.Model
 {

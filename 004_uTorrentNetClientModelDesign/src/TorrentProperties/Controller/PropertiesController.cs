@@ -1,6 +1,6 @@
 using Microsoft.Practices.Composite.Presentation.Commands;
 using Microsoft.Practices.Composite.Regions;
-using Microsoft.Practices.Unity;
+using Unity;
 using uTorrentNetClient.ModelDesign;
 using uTorrentNetClient.ModelDesign.Contracts;
 using uTorrentNetClient.ModelDesign.Helper;

@@ -1,5 +1,4 @@
 using uTorrentNetClient.ModelDesign.Contracts;
-using Cleverscape.UTorrentClient.Model;
 using Microsoft.Practices.Composite.Presentation.Commands;
 using Microsoft.Practices.Composite.Events;
 using uTorrentNetClient.ModelDesign.Helper;
