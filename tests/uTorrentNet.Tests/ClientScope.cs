@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
-using Microsoft.Practices.Composite.Events;
 using Microsoft.Practices.Composite.Modularity;
 using Microsoft.Practices.Composite.Regions;
 using Microsoft.Practices.Composite.UnityExtensions;
@@ -38,16 +36,13 @@ namespace uTorrentNet.Tests
     public class ViewDouble : IMainView, ISettingsView, IPropertiesView, IEditSettingsView, INotifyWindowView
     {
         public object DataContext { get; set; }
-        public bool Shown { get; private set; }
 
         public void ShowView()
         {
-            Shown = true;
         }
 
         public void CloseView()
         {
-            Shown = false;
         }
 
         public void Destroy()
@@ -129,11 +124,6 @@ namespace uTorrentNet.Tests
             _bootstrapper.Run();
             Model = (MainModel)((ViewDouble)_bootstrapper.Shown["Main"]).DataContext;
             return this;
-        }
-
-        public void Publish<TEvent>(Action<TEvent> publish) where TEvent : new()
-        {
-            publish(Container.Resolve<IEventAggregator>().GetEvent<TEvent>());
         }
 
         /// <summary>
