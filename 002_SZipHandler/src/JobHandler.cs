@@ -15,10 +15,12 @@ namespace SZipHandler
             // from the previous one.
             if (File.Exists(filePath))
                 File.Delete(filePath);
-            FileStream fs = new FileStream(filePath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
-            XmlSerializer xmlSerializer = new XmlSerializer(typeof(T));
-            xmlSerializer.Serialize(fs, o);
-            fs.Close();
+            using (FileStream fs = new FileStream(filePath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite))
+            {
+                XmlSerializer xmlSerializer = new XmlSerializer(typeof(T));
+                xmlSerializer.Serialize(fs, o);
+                fs.Close();
+            }
         }
 
         /// <summary>
@@ -27,11 +29,13 @@ namespace SZipHandler
         /// </summary>
         public static T LoadFromXML<T>(string filePath)
         {
-            FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-            XmlSerializer xmlSerializer = new XmlSerializer(typeof(T));
-            T o = (T)xmlSerializer.Deserialize(fs);
-            fs.Close();
-            return o;
+            using (FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            {
+                XmlSerializer xmlSerializer = new XmlSerializer(typeof(T));
+                T o = (T)xmlSerializer.Deserialize(fs);
+                fs.Close();
+                return o;
+            }
         }
     }
 }

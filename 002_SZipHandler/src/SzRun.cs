@@ -40,6 +40,8 @@ namespace SZipHandler
             string output = process.StandardOutput.ReadToEnd();
 
             process.WaitForExit();
+            // Frees the process and pipe handles at once, since the worker extracts in a long loop.
+            process.Dispose();
 
             return output;
         }

@@ -98,16 +98,22 @@
                     {
                         using (var pipeServer = new NamedPipeServerStream("uTorrentClient", PipeDirection.In))
                         {
-                            pipeServer.WaitForConnection();
-
-                            using (var sr = new System.IO.StreamReader(pipeServer))
+                            // A broken connection drops only its own message; the loop then
+                            // listens again.
+                            try
                             {
-                                // ReadToEnd returns when the sender disposes its writer, so the
-                                // message needs no length prefix or delimiter.
-                                string fileName = sr.ReadToEnd();
-                                // This runs on the pipe thread, not the UI thread.
-                                StartupFile.File.Add(fileName);
+                                pipeServer.WaitForConnection();
+
+                                using (var sr = new System.IO.StreamReader(pipeServer))
+                                {
+                                    // ReadToEnd returns when the sender disposes its writer, so the
+                                    // message needs no length prefix or delimiter.
+                                    string fileName = sr.ReadToEnd();
+                                    // This runs on the pipe thread, not the UI thread.
+                                    StartupFile.File.Add(fileName);
+                                }
                             }
+                            catch (System.IO.IOException) { }
 
                             pipeServer.Close();
                         }

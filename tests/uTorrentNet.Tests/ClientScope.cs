@@ -158,8 +158,9 @@ namespace uTorrentNet.Tests
         }
 
         /// <summary>
-        /// MainModel.removeTorrent names WPF's MessageBox; Mono has no PresentationFramework to
-        /// compile that method against, so its types are made empty here. They are never called.
+        /// MainModel.removeTorrent and EditSettingsModel.saveSettingsMapping name WPF's MessageBox;
+        /// Mono has no PresentationFramework to compile them against, so its types are made empty
+        /// here. Show only answers None.
         /// </summary>
         private static Assembly resolveWpf(object sender, ResolveEventArgs args)
         {

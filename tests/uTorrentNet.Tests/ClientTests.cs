@@ -107,7 +107,7 @@ namespace uTorrentNet.Tests
         #region Add
 
         [Fact]
-        public void Add_QueuesAStartupFile_AndAddsItOnceConnected()
+        public void Add_QueuesAStartupFile_AndAddsItOnceConnected_ThenTakesATorrentAddedElsewhereAsNotItsOwn()
         {
             using (ClientScope client = new ClientScope())
             {
@@ -120,6 +120,12 @@ namespace uTorrentNet.Tests
                 Assert.Equal("new.bin wurde hinzugefügt.", balloons.Single());
                 Assert.Empty(StartupFile.File);
                 Assert.Equal(client.Server.Connect().Torrents.Single().Hash, model.SelectedTorrent.Hash);
+
+                model.AppSetting.ShowDialogOnNewTorrent = true;
+                Torrent elsewhere = client.Server.Add(client.Server.WriteTorrent("other.bin", 100));
+                ClientScope.PumpUntil(() => balloons.Count > 1);
+                Assert.Null(client.Dialog);
+                Assert.Equal(TorrentSimpleStatus.Downloading, client.Server.Connect().Torrents.Single(x => x.Hash == elsewhere.Hash).SimpleStatus);
             }
         }
 
@@ -146,6 +152,22 @@ namespace uTorrentNet.Tests
 
                 Assert.Null(client.Dialog);
                 Assert.Empty(client.Server.Connect().Torrents);
+            }
+        }
+
+        [Fact]
+        public void Add_WithTheDialogOption_CancelRemovesTheNewTorrent_NotTheRowSelectedSince()
+        {
+            using (ClientScope client = new ClientScope(true))
+            {
+                Torrent before = client.Server.Add(client.Server.WriteTorrent("old.bin", 100));
+                StartupFile.File.Add(client.Server.WriteTorrent("new.bin", 100));
+                MainModel model = client.Start().Model;
+                ClientScope.PumpUntil(() => client.DialogModel<PropertiesModel>() != null);
+                model.SelectedTorrent = model.Torrents.Single(x => x.Hash == before.Hash);
+                client.DialogModel<PropertiesModel>().CancelCommand.Execute(null);
+
+                Assert.Equal(new[] { before.Hash }, client.Server.Connect().Torrents.Select(x => x.Hash));
             }
         }
 
@@ -182,6 +204,30 @@ namespace uTorrentNet.Tests
             }
         }
 
+        [Fact]
+        public void Properties_OnOk_KeepTheUploadSlots_SendTheSeedingOptions_AndAPriorityNeedsAFile()
+        {
+            using (ClientScope client = new ClientScope())
+            {
+                client.Server.Add(client.Server.WriteTorrent("pack", 10, 20));
+                client.Server.Connect().Torrents.Single().UploadSlots = 3;
+                MainModel model = client.Start().Model;
+                model.SelectedTorrent = model.Torrents.Single();
+                model.PropertiesCommand.Execute(null);
+                PropertiesModel properties = client.DialogModel<PropertiesModel>();
+
+                properties.SetFileHighCommand.Execute(null);
+                properties.Torrent.InitialSeeding = OptionValue.On;
+                properties.Torrent.OverrideQueueing = OptionValue.On;
+                properties.OkCommand.Execute(null);
+
+                Torrent onServer = client.Server.Connect().Torrents.Single();
+                Assert.Equal(3, onServer.UploadSlots);
+                Assert.Equal(OptionValue.On, onServer.InitialSeeding);
+                Assert.Equal(OptionValue.On, onServer.OverrideQueueing);
+            }
+        }
+
         #endregion
 
         #region Settings
@@ -205,13 +251,18 @@ namespace uTorrentNet.Tests
                 row("Anwendung", "RefreshSec").Value = "2";
                 row("Netz", "max_ul_rate").Value = true;
                 row("Undefiniert", "max_active_downloads").Value = "7";
+                row("Anwendung", "Port").Value = "x";
+                row("Undefiniert", "max_active_torrent").Value = "viele";
                 settings.OkCommand.Execute(null);
 
                 SettingsCollection onServer = client.Server.Connect().Settings;
                 Assert.Equal(1, ((SettingBase<int>)onServer.Single(x => x.Name == "max_ul_rate")).Value);
                 Assert.Equal(7, ((SettingBase<int>)onServer.Single(x => x.Name == "max_active_downloads")).Value);
+                Assert.Equal(8, ((SettingBase<int>)onServer.Single(x => x.Name == "max_active_torrent")).Value);
                 Assert.False(((SettingBase<bool>)onServer.Single(x => x.Name == "dht")).Value);
-                Assert.Equal(2, FileHandler.LoadFromXML<AppSetting>(Path.Combine(client.SettingsPath, "Settings.xml")).RefreshSec);
+                AppSetting saved = FileHandler.LoadFromXML<AppSetting>(Path.Combine(client.SettingsPath, "Settings.xml"));
+                Assert.Equal(2, saved.RefreshSec);
+                Assert.Equal(client.Server.Port, saved.Port);
                 Assert.Equal(2, model.Protokoll.Count(x => x.Message == "Connected to uTorrent-Server"));
                 Assert.Null(client.Dialog);
             }
@@ -244,6 +295,22 @@ namespace uTorrentNet.Tests
                 Assert.Equal("Undefiniert", upload.Group);
                 Assert.Equal(1001, upload.GroupPosition);
                 Assert.NotNull(client.DialogModel<SettingsModel>());
+            }
+        }
+
+        [Fact]
+        public void MappingEditor_WhenTheMappingsCannotBeSaved_OkKeepsItOpen()
+        {
+            using (ClientScope client = new ClientScope())
+            {
+                Directory.CreateDirectory(Path.Combine(client.SettingsPath, "SettingsGroupMapping.xml"));
+                MainModel model = client.Start().Model;
+                model.SettingsCommand.Execute(null);
+                client.DialogModel<SettingsModel>().EditSettingsCommand.Execute(null);
+                EditSettingsModel editor = client.DialogModel<EditSettingsModel>();
+                editor.OkCommand.Execute(null);
+
+                Assert.Same(editor, client.DialogModel<EditSettingsModel>());
             }
         }
 

@@ -43,16 +43,28 @@ namespace uTorrentNetClient.ModelDesign.Converter
 
         /// <summary>
         /// Converts a GDI+ bitmap to a WPF image source through an HBITMAP handle; each call
-        /// creates a new handle and a new image, so the result is not cached between calls.
+        /// creates a new handle, deleted once copied, and a new image, so the result is not cached
+        /// between calls.
         /// </summary>
         private ImageSource BitmapToImageSource(System.Drawing.Bitmap InputBitmap)
         {
-            return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(InputBitmap.GetHbitmap(), IntPtr.Zero,
+            IntPtr hBitmap = InputBitmap.GetHbitmap();
+            try
+            {
+                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero,
                                                                                         System.Windows.Int32Rect.Empty,
                                                                                         System.Windows.Media.Imaging.
                                                                                             BitmapSizeOptions.
                                                                                             FromEmptyOptions());
+            }
+            finally
+            {
+                DeleteObject(hBitmap);
+            }
         }
+
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {

@@ -53,17 +53,28 @@ namespace uTorrentNetClient.ModelDesign.Converter
         }
 
         /// <summary>
-        /// Creates a new HBITMAP and a new image source on every conversion, so icons are rebuilt
-        /// each time the binding updates.
+        /// Creates a new HBITMAP, deleted once copied, and a new image source on every conversion,
+        /// so icons are rebuilt each time the binding updates.
         /// </summary>
         private ImageSource BitmapToImageSource(System.Drawing.Bitmap InputBitmap)
         {
-            return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(InputBitmap.GetHbitmap(), IntPtr.Zero,
+            IntPtr hBitmap = InputBitmap.GetHbitmap();
+            try
+            {
+                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero,
                                                                                         System.Windows.Int32Rect.Empty,
                                                                                         System.Windows.Media.Imaging.
                                                                                             BitmapSizeOptions.
                                                                                             FromEmptyOptions());
+            }
+            finally
+            {
+                DeleteObject(hBitmap);
+            }
         }
+
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {

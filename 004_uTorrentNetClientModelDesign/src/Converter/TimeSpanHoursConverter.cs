@@ -40,9 +40,9 @@ namespace uTorrentNetClient.ModelDesign.Converter
             if (value is string)
             {
                 double val = 0;
-                // TryParse uses the current thread culture, not the culture argument; text that
-                // does not parse gives 0 hours.
-                double.TryParse(value.ToString(), out val);
+                // TryParse uses the binding's culture argument, in which the hours are shown; text
+                // that does not parse gives 0 hours.
+                double.TryParse(value.ToString(), NumberStyles.Float | NumberStyles.AllowThousands, culture, out val);
                 return TimeSpan.FromHours(val);
             }
 

@@ -62,6 +62,7 @@ namespace uTorrentNetClient.ModelDesign.Helper
             MaximumDownloadBytesPerSecond = torrent.MaximumDownloadBytesPerSecond;
             MaximumSeedRatio = torrent.MaximumSeedRatio;
             MaximumSeedTime = torrent.MaximumSeedTime;
+            UploadSlots = torrent.UploadSlots;
             InitialSeeding = torrent.InitialSeeding;
             OverrideQueueing = torrent.OverrideQueueing;
 
@@ -280,6 +281,8 @@ namespace uTorrentNetClient.ModelDesign.Helper
                 Torrent.MaximumSeedRatio = MaximumSeedRatio;
                 Torrent.MaximumSeedTime = MaximumSeedTime;
                 Torrent.UploadSlots = UploadSlots;
+                Torrent.InitialSeeding = InitialSeeding;
+                Torrent.OverrideQueueing = OverrideQueueing;
                 // Reset after writing so the same values are not sent again on the next save.
                 ResetChanges();
             }

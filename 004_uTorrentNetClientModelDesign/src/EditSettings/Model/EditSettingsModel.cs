@@ -224,18 +224,23 @@ namespace uTorrentNetClient.ModelDesign.EditSettings.Model
 
 		#region Private Methoden
 		/// <summary>
-		/// Writes all mappings to SettingsGroupMapping.xml under the configured settings path. Any
-		/// exception is swallowed, so OK still closes the dialog.
+		/// Writes all mappings to SettingsGroupMapping.xml under the configured settings path. A
+		/// failure is shown to the user and returns false, so OK keeps the dialog and its edits.
 		/// </summary>
-		private void saveSettingsMapping()
+		private bool saveSettingsMapping()
 		{
 			try
 			{
 				ConfigRepository repository = new ConfigRepository();
 				string filePath = Path.Combine(repository.SettingsPath, "SettingsGroupMapping.xml");
 				FileHandler.SaveToXML(_allGroupMappingList, filePath);
+				return true;
 			}
-			catch (Exception) { }
+			catch (Exception ex)
+			{
+				System.Windows.MessageBox.Show(ex.Message, "Fehler", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+				return false;
+			}
 		}
 		private void setGroup(GroupMappingHelper group)
 		{
@@ -265,8 +270,8 @@ namespace uTorrentNetClient.ModelDesign.EditSettings.Model
 		}
 		private void okCommandExecute(object o)
 		{
-			saveSettingsMapping();
-			_eventAggregator.GetEvent<CloseEditSettingsEvent>().Publish(null);
+			if (saveSettingsMapping())
+				_eventAggregator.GetEvent<CloseEditSettingsEvent>().Publish(null);
 		}
 		private void cancelCommandExecute(object o)
 		{

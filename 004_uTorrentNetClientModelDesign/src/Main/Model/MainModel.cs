@@ -62,6 +62,11 @@ namespace uTorrentNetClient.ModelDesign.Main.Model
         /// </summary>
         private bool isNewTorrent = false;
         /// <summary>
+        /// The torrent that the open properties dialog shows; closeProperties starts or removes
+        /// this one, whatever row is selected by then.
+        /// </summary>
+        private TorrentDecorator _propertiesTorrent;
+        /// <summary>
         /// Reentrancy guard for refresh. Web client events fire while the list is being rebuilt,
         /// and they must not start a nested rebuild.
         /// </summary>
@@ -143,7 +148,7 @@ namespace uTorrentNetClient.ModelDesign.Main.Model
                 if (add)
                 {
                     isNewTorrent = false;
-                    startTorrent(SelectedTorrent);
+                    startTorrent(_propertiesTorrent);
                     refresh();
                 }
                 else
@@ -151,7 +156,7 @@ namespace uTorrentNetClient.ModelDesign.Main.Model
                     if (isNewTorrent)
                     {
                         isNewTorrent = false;
-                        removeTorrent(SelectedTorrent, false);
+                        removeTorrent(_propertiesTorrent, false);
                     }
                 }
             }
@@ -518,6 +523,10 @@ namespace uTorrentNetClient.ModelDesign.Main.Model
                         // refresh.
                         if (!updating)
                             refresh();
+                        // A first refresh that fails disconnects again and leaves the reconnect
+                        // timer running.
+                        if (_webClient == null)
+                            return;
                         Connected = true;
                         // The timer is disposed only after the client has been built and its
                         // events attached. A failure leaves the timer running, so it tries again.
@@ -723,9 +732,14 @@ namespace uTorrentNetClient.ModelDesign.Main.Model
             }
             else
             {
+                // Cleared here too, so a later torrent added by other means is not taken for one
+                // from this client.
+                _addNewFile = false;
                 refresh();
-                torrent = _webClient.Torrents.FirstOrDefault(x => x.Hash == _selectedHash);
-                _eventagregator.GetEvent<ShowBalloonTipEvent>().Publish(torrent.Name + " wurde hinzugefügt.");
+                // The refresh may have lost the connection, and the torrent may be gone again.
+                torrent = _webClient == null ? null : _webClient.Torrents.FirstOrDefault(x => x.Hash == _selectedHash);
+                if (torrent != null)
+                    _eventagregator.GetEvent<ShowBalloonTipEvent>().Publish(torrent.Name + " wurde hinzugefügt.");
             }
         }
 
@@ -894,7 +908,8 @@ namespace uTorrentNetClient.ModelDesign.Main.Model
                 #region ShowProperties
 
                 _propertiesController = _container.Resolve<IPropertiesController>();
-                _propertiesController.ShowPropertiesCommand.Execute(new TorrentDecorator(torrent));
+                _propertiesTorrent = new TorrentDecorator(torrent);
+                _propertiesController.ShowPropertiesCommand.Execute(_propertiesTorrent);
 
                 #endregion
             }

@@ -143,9 +143,9 @@ namespace uTorrentNetClient.ModelDesign.Settings.Model
                         ValueType = valueType,
                         Converter = ConverterType.Kein
                      });
-                     // The mapping records the old maximum, not the position given to the entry;
-                     // an added mapping is handed on only through the edit command.
-                     _settingsGroupMapping.Add(new SettingsGroupMapping(group.Group, group.Position, setting.Name, position, setting.Name, false, ConverterType.Kein, valueType));
+                     // The mapping records the position given to the entry; an added mapping is
+                     // handed on only through the edit command.
+                     _settingsGroupMapping.Add(new SettingsGroupMapping(group.Group, group.Position, setting.Name, position + 1, setting.Name, false, ConverterType.Kein, valueType));
                   }
                   else
                   {
@@ -172,8 +172,8 @@ namespace uTorrentNetClient.ModelDesign.Settings.Model
       }
 
       /// <summary>
-      /// Copies only changed app values back; a port, refresh or bool text that fails to parse
-      /// leaves the setting at its default, 0 or false, not the old value.
+      /// Copies only changed app values back; a port or refresh text that fails to parse keeps the
+      /// old value, while a bool text that fails to parse gives false.
       /// </summary>
       private void setAppSettingNewValues()
       {
@@ -190,11 +190,11 @@ namespace uTorrentNetClient.ModelDesign.Settings.Model
                   case "Port":
                      if (setting.HasChanges)
                      {
-                        // TryParse overwrites res even when it fails, so this start value is not
-                        // kept on bad input.
+                        // TryParse overwrites res even when it fails, so the value is set only
+                        // when the text parses.
                         int res = AppSettings.Port;
-                        Int32.TryParse(setting.Value.ToString(), out res);
-                        AppSettings.Port = res;
+                        if (Int32.TryParse(setting.Value.ToString(), out res))
+                           AppSettings.Port = res;
                      }
                      break;
                   case "User":
@@ -209,8 +209,8 @@ namespace uTorrentNetClient.ModelDesign.Settings.Model
                      if (setting.HasChanges)
                      {
                         int res = AppSettings.RefreshSec;
-                        Int32.TryParse(setting.Value.ToString(), out res);
-                        AppSettings.RefreshSec = res;
+                        if (Int32.TryParse(setting.Value.ToString(), out res))
+                           AppSettings.RefreshSec = res;
                      }
                      break;
                   case "ShowNotifyWindow":
@@ -405,10 +405,10 @@ namespace uTorrentNetClient.ModelDesign.Settings.Model
                               case SettingType.Integer:
                                  SettingBase<int> si = (SettingBase<int>)tv;
                                  int val = si.Value;
-                                 // A value that does not parse after converting back sets 0,
-                                 // because TryParse resets val on failure.
-                                 Int32.TryParse(useConverterBack(setting.Value, setting.Converter).ToString(), out val);
-                                 si.Value = val;
+                                 // A value that does not parse after converting back is not
+                                 // sent, because TryParse resets val on failure.
+                                 if (Int32.TryParse(useConverterBack(setting.Value, setting.Converter).ToString(), out val))
+                                    si.Value = val;
                                  break;
                               case SettingType.String:
                                  SettingBase<string> ss = (SettingBase<string>)tv;

@@ -31,8 +31,8 @@ namespace uTorrentNetClient.ModelDesign.TorrentProperties.Model
 
             this.OkCommand = new DelegateCommand<object>(okCommandExecute);
             this.CancelCommand = new DelegateCommand<object>(cancelCommandExecute);
-            // All four priority commands act on SelectedFile; if no file is selected, they fail
-            // with a null reference.
+            // All four priority commands act on SelectedFile; if no file is selected, they do
+            // nothing.
             this.SetFileNoDownloadCommand = new DelegateCommand<object>(fileNoDownloadCommandExcecute);
             this.SetFileNormalCommand = new DelegateCommand<object>(fileNormalCommandExcecute);
             this.SetFileHighCommand = new DelegateCommand<object>(fileHighCommandExcecute);
@@ -47,7 +47,8 @@ namespace uTorrentNetClient.ModelDesign.TorrentProperties.Model
         {
             // Only the in-memory priority changes here; nothing is sent until OkCommand calls
             // SaveChanges.
-            this.SelectedFile.Priority = FilePriority.Low;
+            if (this.SelectedFile != null)
+                this.SelectedFile.Priority = FilePriority.Low;
         }
 
         /// <summary>
@@ -56,7 +57,8 @@ namespace uTorrentNetClient.ModelDesign.TorrentProperties.Model
         /// <param name="obj"></param>
         private void fileHighCommandExcecute(object obj)
         {
-            this.SelectedFile.Priority = FilePriority.High;
+            if (this.SelectedFile != null)
+                this.SelectedFile.Priority = FilePriority.High;
         }
 
         /// <summary>
@@ -65,7 +67,8 @@ namespace uTorrentNetClient.ModelDesign.TorrentProperties.Model
         /// <param name="obj"></param>
         private void fileNormalCommandExcecute(object obj)
         {
-            this.SelectedFile.Priority = FilePriority.Normal;
+            if (this.SelectedFile != null)
+                this.SelectedFile.Priority = FilePriority.Normal;
         }
 
         /// <summary>
@@ -74,7 +77,8 @@ namespace uTorrentNetClient.ModelDesign.TorrentProperties.Model
         /// <param name="obj"></param>
         private void fileNoDownloadCommandExcecute(object obj)
         {
-            this.SelectedFile.Priority = FilePriority.NoDownload;
+            if (this.SelectedFile != null)
+                this.SelectedFile.Priority = FilePriority.NoDownload;
         }
 
         /// <summary>
