@@ -8,12 +8,12 @@ namespace SZipHandler
     public class Logger
     {
         private readonly string _logPath;
-        private readonly string[] _logingStatus;
+        private readonly string[] _loggingStatus;
 
-        public Logger(string logPath, string[] logingStatus)
+        public Logger(string logPath, string[] loggingStatus)
         {
             _logPath = logPath;
-            _logingStatus = logingStatus;
+            _loggingStatus = loggingStatus;
         }
 
         public void Log(LogStatus logStatus, string message)
@@ -21,7 +21,7 @@ namespace SZipHandler
             try
             {
                 // Messages whose level is not listed in LoggingStatus are dropped without writing.
-                if (_logingStatus.Count(x => x == logStatus.ToString()) <= 0)
+                if (_loggingStatus.Count(x => x == logStatus.ToString()) <= 0)
                     return;
                 // One file per day, for example 20240131.log.
                 string fileName = Path.Combine(_logPath, $"{DateTime.Now.ToString("yyyyMMdd")}.log");

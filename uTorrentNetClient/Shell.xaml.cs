@@ -12,13 +12,13 @@
         /// </summary>
         public partial class App : Application
         {
-            private bool clossing = false;
+            private bool closing = false;
             private string processName = string.Empty;
 
             protected override void OnExit(ExitEventArgs e)
             {
                 base.OnExit(e);
-                clossing = true;
+                closing = true;
             }
 
             protected override void OnStartup(StartupEventArgs e)
@@ -94,7 +94,7 @@
                     // One server instance per file: each loop takes one connection, reads until
                     // the client closes, and then listens again. The flag is checked only between
                     // connections.
-                    while (!clossing)
+                    while (!closing)
                     {
                         using (var pipeServer = new NamedPipeServerStream("uTorrentClient", PipeDirection.In))
                         {

@@ -15,7 +15,7 @@
             private readonly IEventAggregator _eventAggregator;
             private readonly INotify _notify;
             private readonly INotifyWindowView _notifyWindowView;
-            private bool clossing = false;
+            private bool closing = false;
 
             public ShellView(IEventAggregator eventAggregator,
                              INotify notify,
