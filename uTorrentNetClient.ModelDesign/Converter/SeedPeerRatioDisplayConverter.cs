@@ -18,14 +18,14 @@ namespace uTorrentNetClient.ModelDesign.Converter
 
          if (value is Decimal)
          {
-            Decimal force = (Decimal)value;
+            Decimal ratio = (Decimal)value;
             // Decimal.MaxValue is treated as an endless ratio and shown as the infinity sign.
-            if (force == Decimal.MaxValue)
+            if (ratio == Decimal.MaxValue)
             {
                return "∞";
             }
             else
-               return force.ToString("0.000");
+               return ratio.ToString("0.000");
          }
 
 

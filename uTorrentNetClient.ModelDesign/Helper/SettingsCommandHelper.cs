@@ -13,9 +13,9 @@ namespace uTorrentNetClient.ModelDesign.Helper
         /// <summary>
         /// Holds one AppSetting together with the web client it should be applied through.
         /// </summary>
-        public SettingsCommandHelper(AppSetting appString, UTorrentWebClient webClient)
+        public SettingsCommandHelper(AppSetting appSetting, UTorrentWebClient webClient)
         {
-            this.AppSetting = appString;
+            this.AppSetting = appSetting;
             this.WebClient = webClient;
         }
 

@@ -250,11 +250,11 @@ namespace uTorrentNetClient.ModelDesign.EditSettings.Model
 			SelectedMapping.Group = SelectedMappingGroup.GroupName;
 			SelectedMapping.GroupPosition = SelectedMappingGroup.Position;
 		}
-		private void setGroupProps(SettingsGroupMapping group)
+		private void setGroupProps(SettingsGroupMapping mapping)
 		{
 			// Nothing changes when the mapping's group has no entry; an already selected group is
 			// not assigned again.
-			GroupMappingHelper finding = MappingGroups.FirstOrDefault(x => x.GroupName == group.Group);
+			GroupMappingHelper finding = MappingGroups.FirstOrDefault(x => x.GroupName == mapping.Group);
 			if (finding != null)
 				if (finding != SelectedMappingGroup) SelectedMappingGroup = finding;
 

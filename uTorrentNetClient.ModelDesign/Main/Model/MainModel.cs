@@ -30,7 +30,7 @@ namespace uTorrentNetClient.ModelDesign.Main.Model
         #region Felder
 
         private readonly IUnityContainer _container;
-        private readonly IEventAggregator _eventagregator;
+        private readonly IEventAggregator _eventAggregator;
         private readonly INotifyWindowView _notifyWindowView;
 
         private UTorrentWebClient _webClient;
@@ -55,7 +55,7 @@ namespace uTorrentNetClient.ModelDesign.Main.Model
         /// Exists only while disconnected. Its callback calls connect every RefreshSec seconds, and
         /// a successful connect disposes it.
         /// </summary>
-        private Timer _disconnctedTimer = null;
+        private Timer _disconnectedTimer = null;
         /// <summary>
         /// True while the properties dialog is showing a torrent that was just added and stopped.
         /// Cancelling that dialog then removes the torrent again.
@@ -80,10 +80,10 @@ namespace uTorrentNetClient.ModelDesign.Main.Model
 
         #region Ctor
 
-        public MainModel(IMainView view, IUnityContainer container, IEventAggregator eventagregator, INotifyWindowView notifyWindowView)
+        public MainModel(IMainView view, IUnityContainer container, IEventAggregator eventAggregator, INotifyWindowView notifyWindowView)
         {
             _container = container;
-            _eventagregator = eventagregator;
+            _eventAggregator = eventAggregator;
             _notifyWindowView = notifyWindowView;
 
 
@@ -94,25 +94,25 @@ namespace uTorrentNetClient.ModelDesign.Main.Model
 
             Protokoll = new ObservableCollection<ProtokollHelper>();
 
-            OpenTorrentFileCommand = new DelegateCommand<object>(openTorrentFileCommandExcecute);
-            StartCommand = new DelegateCommand<object>(startCommandExcecute);
-            PauseCommand = new DelegateCommand<object>(pauseCommandExcecute);
-            StopCommand = new DelegateCommand<object>(stopCommandExcecute);
-            RemoveCommand = new DelegateCommand<object>(removeCommandExcecute);
-            SettingsCommand = new DelegateCommand<object>(settingsCommandExcecute);
-            PropertiesCommand = new DelegateCommand<object>(propertiesCommandExcecute);
+            OpenTorrentFileCommand = new DelegateCommand<object>(openTorrentFileCommandExecute);
+            StartCommand = new DelegateCommand<object>(startCommandExecute);
+            PauseCommand = new DelegateCommand<object>(pauseCommandExecute);
+            StopCommand = new DelegateCommand<object>(stopCommandExecute);
+            RemoveCommand = new DelegateCommand<object>(removeCommandExecute);
+            SettingsCommand = new DelegateCommand<object>(settingsCommandExecute);
+            PropertiesCommand = new DelegateCommand<object>(propertiesCommandExecute);
 
-            SetFileNoDownloadCommand = new DelegateCommand<object>(fileNoDownloadCommandExcecute);
-            SetFileNormalCommand = new DelegateCommand<object>(fileNormalCommandExcecute);
-            SetFileHighCommand = new DelegateCommand<object>(fileHighCommandExcecute);
-            SetFileLowCommand = new DelegateCommand<object>(fileLowCommandExcecute);
+            SetFileNoDownloadCommand = new DelegateCommand<object>(fileNoDownloadCommandExecute);
+            SetFileNormalCommand = new DelegateCommand<object>(fileNormalCommandExecute);
+            SetFileHighCommand = new DelegateCommand<object>(fileHighCommandExecute);
+            SetFileLowCommand = new DelegateCommand<object>(fileLowCommandExecute);
 
-            RefreshCommand = new DelegateCommand<object>(refreshCommandExcecute);
-            ClearProtokollCommand = new DelegateCommand<object>(clearProtokollCommandExcecute);
+            RefreshCommand = new DelegateCommand<object>(refreshCommandExecute);
+            ClearProtokollCommand = new DelegateCommand<object>(clearProtokollCommandExecute);
 
-            _eventagregator.GetEvent<CloseSettingsEvent>().Subscribe(closeSettings);
-            _eventagregator.GetEvent<ClosePropertiesEvent>().Subscribe(closeProperties);
-            _eventagregator.GetEvent<CloseEditSettingsEvent>().Subscribe(closeEditSettings);
+            _eventAggregator.GetEvent<CloseSettingsEvent>().Subscribe(closeSettings);
+            _eventAggregator.GetEvent<ClosePropertiesEvent>().Subscribe(closeProperties);
+            _eventAggregator.GetEvent<CloseEditSettingsEvent>().Subscribe(closeEditSettings);
 
             // The order matters. setGroups assigns SelectedGroup, which calls refresh. While
             // AppSetting is still null, that refresh reaches connect, and connect does nothing.
@@ -530,9 +530,9 @@ namespace uTorrentNetClient.ModelDesign.Main.Model
                         Connected = true;
                         // The timer is disposed only after the client has been built and its
                         // events attached. A failure leaves the timer running, so it tries again.
-                        if (_disconnctedTimer != null)
-                            _disconnctedTimer.Dispose();
-                        _disconnctedTimer = null;
+                        if (_disconnectedTimer != null)
+                            _disconnectedTimer.Dispose();
+                        _disconnectedTimer = null;
                         Protokoll.Add(new ProtokollHelper(ProtokollHelperType.INFO, "Connected to uTorrent-Server"));
                     }
                     catch (Exception ex)
@@ -669,8 +669,8 @@ namespace uTorrentNetClient.ModelDesign.Main.Model
                     _webClient.Dispose();
                     _webClient = null;
                     Connected = false;
-                    if (_disconnctedTimer == null && AppSetting != null)
-                        _disconnctedTimer = new Timer((object o) =>
+                    if (_disconnectedTimer == null && AppSetting != null)
+                        _disconnectedTimer = new Timer((object o) =>
                         {
                             connect();
                         }, new object(), TimeSpan.FromSeconds(AppSetting.RefreshSec), TimeSpan.FromSeconds(AppSetting.RefreshSec));
@@ -678,8 +678,8 @@ namespace uTorrentNetClient.ModelDesign.Main.Model
                 }
                 else
                 {
-                    if (_disconnctedTimer == null && AppSetting != null)
-                        _disconnctedTimer = new Timer((object o) =>
+                    if (_disconnectedTimer == null && AppSetting != null)
+                        _disconnectedTimer = new Timer((object o) =>
                         {
                             connect();
                         }, new object(), TimeSpan.FromSeconds(AppSetting.RefreshSec), TimeSpan.FromSeconds(AppSetting.RefreshSec));
@@ -739,7 +739,7 @@ namespace uTorrentNetClient.ModelDesign.Main.Model
                 // The refresh may have lost the connection, and the torrent may be gone again.
                 torrent = _webClient == null ? null : _webClient.Torrents.FirstOrDefault(x => x.Hash == _selectedHash);
                 if (torrent != null)
-                    _eventagregator.GetEvent<ShowBalloonTipEvent>().Publish(torrent.Name + " wurde hinzugefügt.");
+                    _eventAggregator.GetEvent<ShowBalloonTipEvent>().Publish(torrent.Name + " wurde hinzugefügt.");
             }
         }
 
@@ -939,41 +939,41 @@ namespace uTorrentNetClient.ModelDesign.Main.Model
             string down = Utilities.FormatFileSize(actTorrents.Sum(x => x.SpeedDownloadBytes), Utilities.FileSizeFormat.KiloBytes);
 
             TotalInfo = "Torrents: " + act + "/" + all + " | Down: " + down + " | Up: " + up;
-            _eventagregator.GetEvent<UpdateSpeedDownInfoEvent>().Publish(new SpeedHelper(actTorrents.Sum(x => x.SpeedDownloadBytes)));
-            _eventagregator.GetEvent<UpdateSpeedUpInfoEvent>().Publish(new SpeedHelper(actTorrents.Sum(x => x.SpeedUploadBytes)));
-            _eventagregator.GetEvent<UpdateNotifyToolTipInfoEvent>().Publish(TotalInfo);
+            _eventAggregator.GetEvent<UpdateSpeedDownInfoEvent>().Publish(new SpeedHelper(actTorrents.Sum(x => x.SpeedDownloadBytes)));
+            _eventAggregator.GetEvent<UpdateSpeedUpInfoEvent>().Publish(new SpeedHelper(actTorrents.Sum(x => x.SpeedUploadBytes)));
+            _eventAggregator.GetEvent<UpdateNotifyToolTipInfoEvent>().Publish(TotalInfo);
         }
 
         #endregion
 
         #region CommandExecutes
 
-        private void openTorrentFileCommandExcecute(object o)
+        private void openTorrentFileCommandExecute(object o)
         {
             addTorrentFile();
         }
 
-        private void startCommandExcecute(object o)
+        private void startCommandExecute(object o)
         {
             startTorrent(SelectedTorrent);
         }
 
-        private void pauseCommandExcecute(object o)
+        private void pauseCommandExecute(object o)
         {
             pauseunpauseTorrent(SelectedTorrent);
         }
 
-        private void stopCommandExcecute(object o)
+        private void stopCommandExecute(object o)
         {
             stopTorrent(SelectedTorrent);
         }
 
-        private void removeCommandExcecute(object o)
+        private void removeCommandExecute(object o)
         {
             removeTorrent(SelectedTorrent, true);
         }
 
-        private void settingsCommandExcecute(object o)
+        private void settingsCommandExecute(object o)
         {
             if (_settingsController == null)
             {
@@ -986,33 +986,33 @@ namespace uTorrentNetClient.ModelDesign.Main.Model
             }
         }
 
-        private void propertiesCommandExcecute(object o)
+        private void propertiesCommandExecute(object o)
         {
             if (SelectedTorrent != null)
                 showProperties(SelectedTorrent.Torrent);
         }
 
-        private void refreshCommandExcecute(object o)
+        private void refreshCommandExecute(object o)
         {
             refresh();
         }
 
-        private void fileNoDownloadCommandExcecute(object o)
+        private void fileNoDownloadCommandExecute(object o)
         {
             setFilePriority(FilePriority.Skip);
         }
 
-        private void fileNormalCommandExcecute(object o)
+        private void fileNormalCommandExecute(object o)
         {
             setFilePriority(FilePriority.Normal);
         }
 
-        private void fileHighCommandExcecute(object o)
+        private void fileHighCommandExecute(object o)
         {
             setFilePriority(FilePriority.High);
         }
 
-        private void fileLowCommandExcecute(object o)
+        private void fileLowCommandExecute(object o)
         {
             setFilePriority(FilePriority.Low);
         }
@@ -1021,7 +1021,7 @@ namespace uTorrentNetClient.ModelDesign.Main.Model
         /// A new collection is assigned so that bindings pick up the empty log through the property
         /// notification.
         /// </summary>
-        private void clearProtokollCommandExcecute(object o)
+        private void clearProtokollCommandExecute(object o)
         {
             Protokoll = null;
             Protokoll = new ObservableCollection<ProtokollHelper>();
@@ -1068,7 +1068,7 @@ namespace uTorrentNetClient.ModelDesign.Main.Model
         {
             if (!updating)
                 refresh();
-            _eventagregator.GetEvent<ShowBalloonTipEvent>().Publish(e.Torrent.Name + " wurde fertig.");
+            _eventAggregator.GetEvent<ShowBalloonTipEvent>().Publish(e.Torrent.Name + " wurde fertig.");
         }
 
         /// <summary>

@@ -306,9 +306,9 @@ namespace uTorrentNetClient.ModelDesign.Settings.Model
                return value;
 
             case ConverterType.IntToBool:
-               int pos = 0;
-               if (Int32.TryParse(value.ToString(), out pos))
-                  return IntToBoolConverter.Forward(pos);
+               int flag = 0;
+               if (Int32.TryParse(value.ToString(), out flag))
+                  return IntToBoolConverter.Forward(flag);
                return value;
 
             case ConverterType.SecToHours:
@@ -340,9 +340,9 @@ namespace uTorrentNetClient.ModelDesign.Settings.Model
                return value;
 
             case ConverterType.IntToBool:
-               bool pos = false;
-               if (Boolean.TryParse(value.ToString(), out pos))
-                  return IntToBoolConverter.Backward(pos);
+               bool flag = false;
+               if (Boolean.TryParse(value.ToString(), out flag))
+                  return IntToBoolConverter.Backward(flag);
                return value;
 
             case ConverterType.SecToHours:
@@ -397,13 +397,13 @@ namespace uTorrentNetClient.ModelDesign.Settings.Model
                      // Always true here, since the Where clause already filters on HasChanges.
                      if (setting.HasChanges)
                      {
-                        SettingBase tv = WebClient.Settings.FirstOrDefault(x => x.Name == setting.Key);
-                        if (tv != null)
+                        SettingBase serverSetting = WebClient.Settings.FirstOrDefault(x => x.Name == setting.Key);
+                        if (serverSetting != null)
                         {
-                           switch (tv.Type)
+                           switch (serverSetting.Type)
                            {
                               case SettingType.Integer:
-                                 SettingBase<int> si = (SettingBase<int>)tv;
+                                 SettingBase<int> si = (SettingBase<int>)serverSetting;
                                  int val = si.Value;
                                  // A value that does not parse after converting back is not
                                  // sent, because TryParse resets val on failure.
@@ -411,11 +411,11 @@ namespace uTorrentNetClient.ModelDesign.Settings.Model
                                     si.Value = val;
                                  break;
                               case SettingType.String:
-                                 SettingBase<string> ss = (SettingBase<string>)tv;
+                                 SettingBase<string> ss = (SettingBase<string>)serverSetting;
                                  ss.Value = useConverterBack(setting.Value, setting.Converter).ToString();
                                  break;
                               case SettingType.Boolean:
-                                 SettingBase<bool> sb = (SettingBase<bool>)tv;
+                                 SettingBase<bool> sb = (SettingBase<bool>)serverSetting;
                                  bool valb = sb.Value;
                                  Boolean.TryParse(useConverterBack(setting.Value, setting.Converter).ToString(), out valb);
                                  sb.Value = valb;

@@ -33,17 +33,17 @@ namespace uTorrentNetClient.ModelDesign.TorrentProperties.Model
             this.CancelCommand = new DelegateCommand<object>(cancelCommandExecute);
             // All four priority commands act on SelectedFile; if no file is selected, they do
             // nothing.
-            this.SetFileNoDownloadCommand = new DelegateCommand<object>(fileNoDownloadCommandExcecute);
-            this.SetFileNormalCommand = new DelegateCommand<object>(fileNormalCommandExcecute);
-            this.SetFileHighCommand = new DelegateCommand<object>(fileHighCommandExcecute);
-            this.SetFileLowCommand = new DelegateCommand<object>(fileLowCommandExcecute);
+            this.SetFileNoDownloadCommand = new DelegateCommand<object>(fileNoDownloadCommandExecute);
+            this.SetFileNormalCommand = new DelegateCommand<object>(fileNormalCommandExecute);
+            this.SetFileHighCommand = new DelegateCommand<object>(fileHighCommandExecute);
+            this.SetFileLowCommand = new DelegateCommand<object>(fileLowCommandExecute);
         }
 
         /// <summary>
         /// setzt die Priorität dieser Datei auf Niedrig
         /// </summary>
         /// <param name="obj"></param>
-        private void fileLowCommandExcecute(object obj)
+        private void fileLowCommandExecute(object obj)
         {
             // Only the in-memory priority changes here; nothing is sent until OkCommand calls
             // SaveChanges.
@@ -55,7 +55,7 @@ namespace uTorrentNetClient.ModelDesign.TorrentProperties.Model
         /// setzt die Priorität dieser Datei auf Hoch
         /// </summary>
         /// <param name="obj"></param>
-        private void fileHighCommandExcecute(object obj)
+        private void fileHighCommandExecute(object obj)
         {
             if (this.SelectedFile != null)
                 this.SelectedFile.Priority = FilePriority.High;
@@ -65,7 +65,7 @@ namespace uTorrentNetClient.ModelDesign.TorrentProperties.Model
         /// setzt die Priorität dieser Datei auf Normal
         /// </summary>
         /// <param name="obj"></param>
-        private void fileNormalCommandExcecute(object obj)
+        private void fileNormalCommandExecute(object obj)
         {
             if (this.SelectedFile != null)
                 this.SelectedFile.Priority = FilePriority.Normal;
@@ -75,7 +75,7 @@ namespace uTorrentNetClient.ModelDesign.TorrentProperties.Model
         /// setzt die Priorität dieser Datei auf NoDownload
         /// </summary>
         /// <param name="obj"></param>
-        private void fileNoDownloadCommandExcecute(object obj)
+        private void fileNoDownloadCommandExecute(object obj)
         {
             if (this.SelectedFile != null)
                 this.SelectedFile.Priority = FilePriority.NoDownload;
