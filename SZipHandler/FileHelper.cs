@@ -62,13 +62,11 @@ namespace SZipHandler
             List<string> retList = new List<string>();
             if (fileNames.Length <= 0)
                 return retList.ToArray();
-            IEnumerable<string> ret;
             foreach (string extension in extensions)
             {
                 // Case-insensitive, so ".RAR" matches "rar". An empty entry, as from a trailing
                 // comma, matches every name.
-                ret = fileNames.Where(x => x.EndsWith(extension.Trim(), System.StringComparison.InvariantCultureIgnoreCase));
-                retList.AddRange(ret);
+                retList.AddRange(fileNames.Where(x => x.EndsWith(extension.Trim(), System.StringComparison.InvariantCultureIgnoreCase)));
             }
             return retList.ToArray();
         }
@@ -83,8 +81,7 @@ namespace SZipHandler
                 return null;
             FileInfo fi = new FileInfo(fileName);
             string filename = fi.Name;
-            string folder = Path.Combine(fi.DirectoryName, filename.Substring(0, filename.Length - fi.Extension.Length));
-            return folder;
+            return Path.Combine(fi.DirectoryName, filename.Substring(0, filename.Length - fi.Extension.Length));
         }
     }
 }

@@ -16,7 +16,7 @@ namespace SZipHandler
         private string _password;
         private readonly string _downloadFolderPropKey;
         /// <summary>
-        /// Not used by the shown methods.
+        /// Not used by any method of this class.
         /// </summary>
         private readonly string hash = Guid.NewGuid().ToString();
 
@@ -57,9 +57,7 @@ namespace SZipHandler
                 }
             }
 
-            Entities.TorrentFilesHelper[] ret = helpers.ToArray();
-
-            return ret;
+            return helpers.ToArray();
         }
 
         /// <summary>

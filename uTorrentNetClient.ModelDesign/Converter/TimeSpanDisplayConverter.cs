@@ -32,11 +32,11 @@ namespace uTorrentNetClient.ModelDesign.Converter
                 // Years are counted as 365 days, so 800 days gives "2y 10w" (800/365 = 2,
                 // remainder 70 days = 10 weeks).
                 if (ts.TotalDays > 365)
-                    return String.Format("{0}y {1}w",(int)(ts.Days/365),(int)((ts.Days%365)/7));
+                    return String.Format("{0}y {1}w",ts.Days/365,(ts.Days%365)/7);
                 // Weeks are used only from 15 days on, so 14 days still shows as "14d 0h" and 20
                 // days shows as "2w 6d".
                 if(ts.TotalDays>=15)
-                    return String.Format("{0}w {1}d",(int) (ts.Days/7),ts.Days%7);
+                    return String.Format("{0}w {1}d",ts.Days/7,ts.Days%7);
                 if (ts.TotalHours >= 24)
                     return String.Format("{0}d {1}h", ts.Days, ts.Hours);
                 if (ts.TotalHours >= 1)

@@ -7,11 +7,11 @@ namespace uTorrentNetClient.ModelDesign.OptionalConverter
 		/// </summary>
 		public static bool Forward(int value)
 		{
-			return (value == 1 ? true : false);
+			return value == 1;
 		}
 		public static int Backward(bool value)
 		{
-			return value == true ? 1 : 0;
+			return value ? 1 : 0;
 		}
 	}
 }
