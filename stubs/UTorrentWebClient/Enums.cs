@@ -20,7 +20,6 @@ namespace Cleverscape.UTorrentClient.WebClient
         Pending = Queued,
         QueuedSeed,
         StoppedDownloading,
-        Stoppped = StoppedDownloading,
         InActiveIncomplete = StoppedDownloading,
         Finished,
         ErrorDownloading,

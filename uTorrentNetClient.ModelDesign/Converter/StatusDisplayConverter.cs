@@ -27,7 +27,7 @@ namespace uTorrentNetClient.ModelDesign.Converter
                         return "Downloading";
                     case TorrentSimpleStatus.ErrorDownloading:
                         return "Error Downloading";
-                    case TorrentSimpleStatus.Stoppped:
+                    case TorrentSimpleStatus.StoppedDownloading:
                         return "Stopped";
                     case TorrentSimpleStatus.QueuedSeed:
                         return "Queued Seed";
